@@ -1,0 +1,10 @@
+using Verse;
+
+namespace Slavers
+{
+    public class CompNonTickBasedThoughts : ThingComp
+    {
+     
+    }
+    
+}

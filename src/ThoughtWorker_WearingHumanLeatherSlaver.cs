@@ -1,0 +1,27 @@
+using Verse;
+using Verse.AI;
+using RimWorld;
+
+namespace Slavers
+{
+	class ThoughtWorker_WearingHumanLeatherSlaver : ThoughtWorker
+	{
+		public override ThoughtState CurrentState(Pawn p)
+		{
+			if (p.story.traits.HasTrait(TraitDef.Named("Slaver")))
+			{
+				foreach (Thing a in p.apparel.WornApparel)
+				{
+					if (a.Stuff != null)
+					{
+						if (a.Stuff == ThingDef.Named("Human_Leather"))
+						{
+							return ThoughtState.ActiveDefault;
+						}
+					}
+				}
+			}
+			return ThoughtState.Inactive;
+		}
+	}
+}
