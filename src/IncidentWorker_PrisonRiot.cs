@@ -23,7 +23,7 @@ namespace Slavers
                     nSlaves++;
             }
 
-            if (nSlaves > 12 && nSlaves >= nFreeColonist * 3)
+            if (nSlaves > 12 && nSlaves >= (nFreeColonist - nSlaves) * 3)
                 return true;
 
             return false;
