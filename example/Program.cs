@@ -50,6 +50,8 @@ static class Program
 		foreach (Pawn p in new[] { captive, prisoner }) p.guest.SetGuestStatus(colony, true);
 		GenSpawn.Spawn(ThingDef.Named("SlaveCollar"), new IntVec3(12, 0, 12));
 		Draw(captive, "Itab_pawn_prisoner_slavers", "Enslave");
+		Draw(prisoner, "Itab_pawn_prisoner_slavers", "Transfer prisoner");
+		((Layer_FloatMenu)Find.LayerStack.layers.Last()).options.First().Chosen();
 
 		// A powered ATM with a money hopper beside it, and a shelf of silver to fill the hopper from.
 		GenSpawn.Spawn(ThingDef.Named("Building_ATM"), new IntVec3(20, 0, 20));
@@ -68,13 +70,13 @@ static class Program
 			events = Find.History.events.Count;
 			foreach (Pawn p in Find.ListerPawns.AllPawns)
 			{
-				Console.WriteLine("  " + p.Name + ": " + p.kindDef + (p.IsPrisonerOfColony ? ", prisoner" : "") + ", job " + (p.CurJob == null ? "none" : p.CurJob.ToString())
+				Console.WriteLine("  " + p.Name + ": " + p.kindDef + (p.IsPrisonerOfColony ? ", prisoner" : "") + " at " + p.Position + ", job " + (p.CurJob == null ? "none" : p.CurJob.ToString())
 					+ ", thoughts " + string.Join(" ", p.needs.mood.thoughts.DistinctThoughtDefs));
-				if (p.IsColonist && p.kindDef != PawnKindDefOf.Slave && day % 5 == 1)
+				if (p.IsColonist && day % 5 == 1)
 				{
 					GUI.Drawn.Clear();
-					Draw(p, "ITab_Pawn_Slavers_Character");
-					Console.WriteLine("    " + string.Join(", ", GUI.Drawn.Where(s => s.StartsWith("Wages") || s.StartsWith("Payday"))));
+					Draw(p, p.kindDef == PawnKindDefOf.Slave ? "ITab_pawn_Slave" : "ITab_Pawn_Slavers_Character");
+					Console.WriteLine("    " + string.Join(", ", GUI.Drawn.Where(s => s.StartsWith("Wages") || s.StartsWith("Payday") || s.Contains("iscipline") || s.StartsWith("Mischief"))));
 				}
 			}
 			Console.WriteLine("  Silver: " + string.Join(", ", Find.ListerThings.ThingsOfDef(ThingDefOf.Silver).Select(t => t.stackCount + " at " + t.Position)));

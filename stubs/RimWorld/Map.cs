@@ -315,6 +315,7 @@ namespace Verse
 			return Find.Reservations.CanReserve(pawn, target, type);
 		}
 
+		// The stand-in keeps no danger grid: reachability ignores danger, so every pawn allows some.
 		public static Danger NormalMaxDanger(this Pawn p) { return Danger.Some; }
 	}
 
