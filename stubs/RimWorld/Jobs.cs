@@ -30,9 +30,9 @@ namespace Verse.AI
 	public enum TargetIndex { A, B, C }
 	public enum PathMode { OnCell, OnSquare, Touch, ClosestTouch, InteractionCell }
 	public enum ReservationType { Use, Total, Store, Builder, Ingest }
-	public enum JobCondition { Ongoing, Succeeded, Incompletable, InterruptForced }
+	public enum JobCondition { Succeeded, Incompletable, InterruptForced }
 	public enum ToilCompleteMode { Instant, Delay, PatherArrival }
-	public enum HaulMode { Undefined, ToCellStorage, ToCellNonStorage }
+	public enum HaulMode { Undefined, ToCellStorage }
 
 	public class Job
 	{

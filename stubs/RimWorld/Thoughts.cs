@@ -101,7 +101,7 @@ namespace RimWorld
 	}
 
 	[Flags]
-	public enum WorkTags { None = 0, Violent = 1, Intellectual = 2, ManualDumb = 4 }
+	public enum WorkTags { None = 0, Violent = 1 }
 
 	public class Pawn_StoryTracker
 	{

@@ -129,6 +129,12 @@ namespace Slavers.Tests
 			Assert.False(World.HasThought(unwatched, "ObservedTurretThought"));
 			Assert.True(World.HasThought(caged, "ObservedGibbetCageFull"));
 			Assert.Equal("Observed gibbet cage", Mischief(caged).disciplinedReason);
+			Pawn saboteur = World.Slave(6, 6);
+			saboteur.GetComp<CompSlavers>().observerSkipTicks = 3;
+			saboteur.jobs.StartJob(new Verse.AI.Job(DefDatabase<JobDef>.GetNamed("Mischeif_DisableTurret"), Find.Map.EdificeAt(new IntVec3(8, 0, 5))));
+			ThoughtDef.Named("Observer").Worker.CurrentState(saboteur);
+			Assert.False(World.HasThought(saboteur, "ObservedTurretThought"));
+			Assert.Equal(0, saboteur.GetComp<CompSlavers>().observerSkipTicks);
 		}
 	}
 }
