@@ -62,9 +62,11 @@ namespace Slavers.Tests
 				}
 		}
 
+		// Draws the tab for the selected thing; input comes in a frame after one drawn without it.
 		public static List<string> Draw(Thing selected, Type tab, string click = null, string typed = null)
 		{
 			Find.Selector.Select(selected);
+			if (click != null || typed != null) Draw(selected, tab);
 			GUI.Drawn.Clear();
 			GUI.Click = click;
 			GUI.Typed = typed;
