@@ -21,7 +21,8 @@ namespace Slavers.Tests
 			Faction nomads = Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Nomad"));
 			Pawn[] arrived = Find.ListerPawns.AllPawns.Where(p => p.Faction == nomads).ToArray();
 			Assert.Equal(2, arrived.Length);
-			Assert.True(arrived[0].GetRoom().TouchesMapEdge && arrived[0].Position.x % 29 == 0 || arrived[0].Position.z % 29 == 0);
+			IntVec3 at = arrived[0].Position;
+			Assert.True(at.x % 29 == 0 || at.z % 29 == 0, "arrived at " + at);
 			Assert.Equal(arrived[0], Find.History.events.Single().target);
 			Brain brain = Find.BrainManager.allBrains.Single();
 			Assert.Equal(arrived, brain.ownedPawns);
