@@ -314,6 +314,8 @@ namespace Verse.AI
 		public void EndCurrentJob(JobCondition condition)
 		{
 			if (curJob == null) return;
+			Thing dropped;
+			if (pawn.Spawned) pawn.carryHands.TryDropCarriedThing(pawn.Position, ThingPlaceMode.Near, out dropped);
 			Find.Reservations.ReleaseAllClaimedBy(pawn);
 			curJob = null;
 			curDriver = null;
@@ -447,7 +449,8 @@ namespace Verse.AI
 		protected override IEnumerable<Toil> MakeNewToils()
 		{
 			this.FailOnDestroyed(TargetIndex.A);
-			yield return Toils_Goto.GotoThing(TargetIndex.A, PathMode.ClosestTouch);
+			yield return Toils_Reserve.Reserve(TargetIndex.A, ReservationType.Total);
+			yield return Toils_Goto.GotoThing(TargetIndex.A, PathMode.ClosestTouch).FailOn(() => !TargetThingA.Spawned);
 			var toil = new Toil();
 			toil.initAction = () => pawn.equipment.AddEquipment((Equipment)TargetThingA.SplitOff(1));
 			yield return toil;
@@ -480,6 +483,7 @@ namespace Verse.AI
 
 		protected override IEnumerable<Toil> MakeNewToils()
 		{
+			yield return Toils_Reserve.Reserve(TargetIndex.A, ReservationType.Total);
 			foreach (Toil t in GotoAndWork(300)) yield return t;
 			var toil = new Toil();
 			toil.initAction = () => ((Pawn)TargetThingA).guest.lastWardenVisitTime = Find.TickManager.TicksGame;

@@ -63,9 +63,18 @@ namespace Verse
 
 		public void Tick()
 		{
+			needs.food.CurLevel = Math.Max(0f, needs.food.CurLevel - Need_Food.FallPerTick);
+			if (Downed)
+			{
+				jobs.EndCurrentJob(JobCondition.InterruptForced);
+				return;
+			}
 			pather.PatherTick();
 			jobs.JobTrackerTick();
-			needs.food.CurLevel = Math.Max(0f, needs.food.CurLevel - Need_Food.FallPerTick);
+			Thing food = needs.food.ShouldTrySatisfy && Spawned ? this.GetRoom().AllContainedThings.FirstOrDefault(t => t.def.IsFood) : null;
+			if (food == null) return;
+			needs.food.CurLevel = Math.Min(Need_Food.MaxLevel, needs.food.CurLevel + food.def.nutrition);
+			food.SplitOff(1).Destroy();
 		}
 
 		public override void DeSpawn()
@@ -100,6 +109,22 @@ namespace Verse
 			Scribe_Defs.LookDef(ref kindDef, "kindDef");
 			Scribe_Values.LookValue(ref Name, "name");
 			Scribe_Values.LookValue(ref gender, "gender");
+			guest.ExposeData();
+			foreach (SkillDef sd in DefDatabase<SkillDef>.AllDefs)
+			{
+				SkillRecord sr = skills.skills.FirstOrDefault(s => s.def == sd);
+				int level = sr == null ? -1 : sr.level;
+				Scribe_Values.LookValue(ref level, "skill" + sd.defName, -1);
+				if (Scribe.mode == LoadSaveMode.LoadingVars && level >= 0) skills.skills.Add(new SkillRecord { def = sd, level = level });
+			}
+			List<Thing> worn = apparel.WornApparel.Cast<Thing>().ToList(), equipped = equipment.Primary == null ? new List<Thing>() : new List<Thing> { equipment.Primary };
+			Scribe.LookThings(worn, "apparel");
+			Scribe.LookThings(equipped, "equipment");
+			Scribe.LookThings(inventory.container.innerList, "inventory");
+			if (Scribe.mode != LoadSaveMode.LoadingVars) return;
+			foreach (Apparel a in worn) apparel.Wear(a);
+			foreach (Equipment e in equipped) equipment.AddEquipment(e);
+			foreach (Thing t in inventory.container.innerList) t.holder = inventory.container;
 		}
 
 		public override string ToString() { return Name; }
@@ -246,6 +271,13 @@ namespace Verse
 		public float PrisonerRecruitDifficulty { get { return recruitDifficulty; } }
 		public bool PrisonerIsSecure { get { return isPrisoner && pawn.mindState.broken.CurStateDef == null; } }
 		public bool PrisonerScheduledForInteraction { get { return Find.TickManager.TicksGame >= lastWardenVisitTime + 2500; } }
+
+		public void ExposeData()
+		{
+			Scribe_References.LookReference(ref hostFaction, "hostFaction");
+			Scribe_Values.LookValue(ref isPrisoner, "isPrisoner");
+			Scribe_Values.LookValue(ref interactionMode, "prisonerInteractionMode");
+		}
 
 		public void SetGuestStatus(Faction host, bool prisoner = false)
 		{

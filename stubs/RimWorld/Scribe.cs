@@ -36,6 +36,32 @@ namespace Verse
 			return id != null && loaded.TryGetValue(id, out r) ? r : null;
 		}
 
+		// Things held by a thing (worn, equipped, carried in the inventory), saved inside its node.
+		public static void LookThings(List<Thing> list, string label)
+		{
+			XmlElement parent = curNode;
+			if (mode == LoadSaveMode.Saving)
+			{
+				XmlElement node = parent.OwnerDocument.CreateElement(label);
+				parent.AppendChild(node);
+				foreach (Thing t in list) Expose(Child(node, t.GetType()), t.ExposeData);
+			}
+			else if (parent[label] != null)
+			{
+				int i = 0;
+				foreach (XmlElement li in parent[label].ChildNodes)
+				{
+					curNode = li;
+					Thing t = mode == LoadSaveMode.LoadingVars ? ThingMaker.MakeThing(DefDatabase<ThingDef>.GetNamed(Read("def"))) : list[i++];
+					Expose(li, t.ExposeData);
+					if (mode != LoadSaveMode.LoadingVars) continue;
+					loaded[t.GetUniqueLoadID()] = t;
+					list.Add(t);
+				}
+			}
+			curNode = parent;
+		}
+
 		static void Expose(XmlElement node, Action expose)
 		{
 			curNode = node;
@@ -94,7 +120,7 @@ namespace Verse
 				loaded[t.GetUniqueLoadID()] = t;
 				things.Add(new KeyValuePair<Thing, XmlElement>(t, li));
 			}
-			Thing.nextID = things.Select(kv => kv.Key.thingIDNumber).DefaultIfEmpty(0).Max() + 1;
+			Thing.nextID = loaded.Values.OfType<Thing>().Select(t => t.thingIDNumber).DefaultIfEmpty(0).Max() + 1;
 			var comps = root["components"].ChildNodes.OfType<XmlElement>().Select(li =>
 				new KeyValuePair<MapComponent, XmlElement>(game.map.components.First(c => c.GetType().FullName == li.GetAttribute("Class")), li)).ToList();
 			foreach (var kv in comps) Expose(kv.Value, kv.Key.ExposeData);

@@ -109,13 +109,13 @@ namespace Slavers.Tests
 		{
 			World.New();
 			World.Room(2, 2, 8, 8, "Celldoor");
-			Thing gun = World.Spawn("Gun_Pistol", 6, 6);
+			Thing gun = World.Spawn("Gun_Pistol", 6, 6), other = World.Spawn("Gun_Pistol", 6, 3);
 			World.Spawn("MeleeWeapon_Shiv", 3, 3);
-			Pawn prisoner = World.Prisoner(4, 4);
+			Pawn prisoner = World.Prisoner(4, 4), cellmate = World.Prisoner(4, 5);
 			World.Tick(1);
 			Assert.Equal("Equip", prisoner.CurJob.def.defName);
-			World.TickUntil(() => prisoner.CurJob == null);
-			Assert.Equal(gun, prisoner.equipment.Primary);
+			World.TickUntil(() => prisoner.CurJob == null && cellmate.CurJob == null);
+			Assert.Equal(new[] { gun, other }, new Thing[] { prisoner.equipment.Primary, cellmate.equipment.Primary }.OrderBy(g => g.thingIDNumber));
 		}
 
 		[Fact]
@@ -151,7 +151,13 @@ namespace Slavers.Tests
 			Assert.Equal(200, job.MaxDuration);
 			Assert.Equal(stranger, job.targetA.Thing);
 			World.TickUntil(() => colonist.CurJob == null);
-			Assert.True(stranger.HitPoints < 100);
+			int hitPoints = stranger.HitPoints;
+			Assert.True(hitPoints < 100);
+			stranger.natives.TryMeleeAttack(colonist);
+			colonist.HitPoints = 20;
+			World.Tick(300);
+			Assert.Null(colonist.CurJob);
+			Assert.Equal(hitPoints, stranger.HitPoints);
 		}
 
 		[Fact]

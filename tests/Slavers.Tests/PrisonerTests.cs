@@ -110,6 +110,40 @@ namespace Slavers.Tests
 		}
 
 		[Fact]
+		public void TransferToASealedCameraLeavesThePrisonerOnTheMap()
+		{
+			Pawn prisoner = CellBlock();
+			World.Room(12, 2, 18, 8);
+			World.Draw(World.Spawn("PMarker", 15, 5), typeof(ITab_PMarker_Name), typed: "Vault");
+			World.Draw(prisoner, typeof(Itab_pawn_prisoner_slavers), "Transfer prisoner");
+			((Layer_FloatMenu)Find.LayerStack.layers.Last()).options[0].Chosen();
+			Pawn warden = World.Colonist(15, 15);
+			World.Tick(1);
+			Assert.Equal("HaulPrisoner", warden.CurJob.def.defName);
+			World.Tick(1);
+			Assert.Null(warden.carryHands.CarriedThing);
+			Assert.True(prisoner.Spawned);
+		}
+
+		[Fact]
+		public void WardenFeedsHungryPrisonersWhoEatThenOneWardenChats()
+		{
+			Pawn prisoner = CellBlock();
+			Pawn cellmate = World.Prisoner(6, 6);
+			prisoner.guest.interactionMode = PrisonerInteractionMode.AttemptRecruit;
+			prisoner.needs.food.CurLevel = cellmate.needs.food.CurLevel = 10;
+			World.Spawn("MealSimple", 20, 20, 10);
+			Pawn warden = World.Colonist(15, 15), other = World.Colonist(16, 15);
+			World.Tick(1);
+			Assert.Equal("DeliverFood", warden.CurJob.def.defName);
+			World.TickUntil(() => !prisoner.needs.food.ShouldTrySatisfy && !cellmate.needs.food.ShouldTrySatisfy, 100);
+			Assert.True(prisoner.needs.food.CurLevel > 55);
+			World.TickUntil(() => warden.CurJob != null && warden.CurJob.def.defName == "PrisonerFriendlyChat" || other.CurJob != null && other.CurJob.def.defName == "PrisonerFriendlyChat", 500);
+			World.Tick(1);
+			Assert.Single(new[] { warden, other }, p => p.CurJob != null && p.CurJob.def.defName == "PrisonerFriendlyChat");
+		}
+
+		[Fact]
 		public void WardenReleasesAndExecutesMarkedPrisoners()
 		{
 			Pawn prisoner = CellBlock();

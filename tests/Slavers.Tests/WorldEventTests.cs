@@ -107,11 +107,16 @@ namespace Slavers.Tests
 			Pawn slave = World.Slave(5, 5), prisoner = World.Prisoner(6, 6);
 			prisoner.GetComp<CompSlavers>().needsHauledToBed = true;
 			prisoner.GetComp<CompSlavers>().haulTarget = camera;
+			prisoner.guest.interactionMode = (PrisonerInteractionMode)8;
 			CompMischeviousPawn mischief = slave.GetComp<CompMischeviousPawn>();
 			mischief.chanceForMischeif = 42;
 			mischief.SetDisciplined(5000, "Beaten");
 			mischief.interactionMode = SLAVE_INTERACTIONS.FREEDOM;
-			World.Colonist(7, 7).GetComp<CompExpectsWages>().lastPaidTick = 123456;
+			Pawn colonist = World.Colonist(7, 7);
+			colonist.GetComp<CompExpectsWages>().lastPaidTick = 123456;
+			colonist.equipment.AddEquipment((Equipment)ThingMaker.MakeThing(ThingDef.Named("Gun_Pistol")));
+			colonist.inventory.container.TryAdd(ThingMaker.MakeThing(ThingDef.Named("DoorKey")));
+			string wages = World.Draw(colonist, typeof(ITab_Pawn_Slavers_Character)).First(s => s.StartsWith("Wages"));
 			World.Tick(1);
 			Find.Map.components.OfType<MapComponent_LaborThoughtsMessage>().Single().didWagesAlert = true;
 			string path = Path.GetTempFileName();
@@ -129,10 +134,19 @@ namespace Slavers.Tests
 			Assert.Equal("Villager", origin.originalPawnKind.defName);
 			CompMischeviousPawn loaded = pawns.Single(p => p.Name == slave.Name).GetComp<CompMischeviousPawn>();
 			Assert.Equal(new object[] { 42, 5000, "Beaten", SLAVE_INTERACTIONS.FREEDOM }, new object[] { loaded.chanceForMischeif, loaded.undisciplinedAfterTick, loaded.disciplinedReason, loaded.interactionMode });
-			Assert.Equal(123456, pawns.Single(p => p.kindDef == PawnKindDefOf.Colonist).GetComp<CompExpectsWages>().lastPaidTick);
+			Pawn loadedColonist = pawns.Single(p => p.kindDef == PawnKindDefOf.Colonist);
+			Assert.Equal(123456, loadedColonist.GetComp<CompExpectsWages>().lastPaidTick);
+			Assert.Contains(wages, World.Draw(loadedColonist, typeof(ITab_Pawn_Slavers_Character)));
+			Assert.Equal("Gun_Pistol", loadedColonist.equipment.Primary.def.defName);
+			Assert.True(loadedColonist.inventory.container.Contains(ThingDef.Named("DoorKey")));
+			Assert.Equal("SlaveCollar", pawns.Single(p => p.Name == slave.Name).apparel.WornApparel.Single().def.defName);
+			Pawn loadedPrisoner = pawns.Single(p => p.Name == prisoner.Name);
+			Assert.Equal(8, (int)loadedPrisoner.guest.interactionMode);
 			var letters = Find.Map.components.OfType<MapComponent_LaborThoughtsMessage>().Single();
 			Assert.Equal(12000, letters.delay);
 			Assert.True(letters.didWagesAlert);
+			World.TickUntil(() => loadedPrisoner.Position == loadedCamera.Position, 10);
+			Assert.True(loadedPrisoner.IsPrisonerOfColony);
 		}
 	}
 }
