@@ -2,7 +2,7 @@
  * Pays out silver or gold from stacks lying in cells cardinally adjacent to a powered building
  * that also hold a Money_Hopper. MoneyInHopper finds the first such cell that holds both a hopper
  * and a currency stack. TotalValueOfMoneyInHoppers sums the market value of currency in every
- * adjacent cell, whether or not a hopper is there. DispenseMoney checks power and that total, then
+ * adjacent cell that holds a hopper. DispenseMoney checks power and that total, then
  * uses up stacks one after another. powerComp is only set in SpawnSetup, so the power-dependent
  * properties need the building spawned first.
  */
@@ -84,7 +84,7 @@ namespace Slavers
 			{
 				foreach (Thing thing in Find.ThingGrid.ThingsAt(cell))
 				{
-					if (thing.def.Equals(ThingDefOf.Silver) || thing.def.Equals(ThingDef.Named("Gold")))
+					if ((thing.def.Equals(ThingDefOf.Silver) || thing.def.Equals(ThingDef.Named("Gold"))) && Find.ThingGrid.ThingsAt(cell).Any(t => t.def == moneyHopper))
 					{
 						// Each stack's value is rounded on its own, e.g. 7 units worth 1 each add
 						// 7.

@@ -19,6 +19,7 @@ namespace Slavers
         }
 
         int cachedTimer = 0;
+        Pawn cachedPawn;
         float facBonus = 0;
         float armedBonus = 0;
         float noCollarBonus = 0;
@@ -61,8 +62,9 @@ namespace Slavers
                 RenderDetail(125, "Enslaved", 3 / 100f);
 
                 int cur = 145;
-                if (cachedTimer + 600 < Find.TickManager.TicksGame)
+                if (cachedTimer + 600 < Find.TickManager.TicksGame || cachedPawn != SelPawn)
                 {
+                    cachedPawn = SelPawn;
                     facBonus = cmp.CalcFactionPrisonerBonus(SelPawn);
                     armedBonus = cmp.CalcArmedBonus(SelPawn);
                     noCollarBonus = cmp.CalcNoCollarBonus(SelPawn);

@@ -81,7 +81,7 @@ namespace Slavers
 				Thing nextFood = haulableFood[i];
 				if ((nextFood.def.Equals(ThingDefOf.Silver) || nextFood.def.Equals(ThingDef.Named("Gold"))) && (extantFoodDef == null || nextFood.def == extantFoodDef)) 
 				{
-					if (HaulAIUtility.PawnCanAutomaticallyHaul(pawn, nextFood) && Find.SlotGroupManager.SlotGroupAt(b.Position).Settings.AllowedToAccept(nextFood) && HaulAIUtility.StoragePriorityAtFor(nextFood.Position, nextFood) >= sgp.GetSlotGroup().Settings.Priority)
+					if (HaulAIUtility.PawnCanAutomaticallyHaul(pawn, nextFood) && Find.SlotGroupManager.SlotGroupAt(b.Position).Settings.AllowedToAccept(nextFood) && HaulAIUtility.StoragePriorityAtFor(nextFood.Position, nextFood) < sgp.GetSlotGroup().Settings.Priority)
 					{
 						Job job = HaulAIUtility.HaulMaxNumToCellJob(pawn, nextFood, b.Position, true);
 						if (job != null)

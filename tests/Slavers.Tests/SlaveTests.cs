@@ -19,7 +19,6 @@ namespace Slavers.Tests
 			ITab tab = slave.def.inspectorTabsResolved.OfType<ITab_pawn_Slave>().Single();
 			Find.Selector.Select(slave);
 			Assert.True(tab.IsVisible);
-			Find.TickManager.ticksGameInt = 601;
 			var drawn = World.Draw(slave, typeof(ITab_pawn_Slave), "Beating");
 			Assert.Equal(SLAVE_INTERACTIONS.BEATING, Mischief(slave).interactionMode);
 			foreach (string s in new[] { "Undisciplined", "Mischief chance: 0%", "Details", "Enslaved", "3%", "Armed (gun)", "25%", "No slave collar", "Outdoors", "10%", "No interaction (x)", "Release ( )" })
@@ -29,6 +28,9 @@ namespace Slavers.Tests
 			Assert.Contains("Disciplined (2 days)", drawn);
 			Assert.Contains("Beaten", drawn);
 			Assert.Contains("Beating (x)", drawn);
+			drawn = World.Draw(World.Slave(8, 8), typeof(ITab_pawn_Slave));
+			Assert.DoesNotContain("Armed (gun)", drawn);
+			Assert.DoesNotContain("No slave collar", drawn);
 			Find.Selector.Select(World.Prisoner(6, 6));
 			Assert.False(tab.IsVisible);
 			Find.Selector.Select(World.Colonist(7, 7));

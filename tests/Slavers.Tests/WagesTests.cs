@@ -97,7 +97,12 @@ namespace Slavers.Tests
 			World.Spawn("Money_Hopper", 10, 11);
 			World.Spawn("Silver", 10, 11, 40);
 			Assert.True(atm.DispenseMoney(55));
-			Assert.Equal(15, Find.ListerThings.ThingsOfDef(ThingDefOf.Silver).Single().stackCount);
+			Thing left = Find.ListerThings.ThingsOfDef(ThingDefOf.Silver).Single();
+			Assert.Equal(15, left.stackCount);
+			World.Spawn("Shelf", 9, 10);
+			World.Spawn("Silver", 9, 10, 250);
+			Assert.False(atm.DispenseMoney(16));
+			Assert.True(left.Spawned);
 			Building_ATM goldAtm = (Building_ATM)World.Spawn("Building_ATM", 20, 20);
 			World.Spawn("Money_Hopper", 21, 20);
 			Thing gold = World.Spawn("Gold", 21, 20, 10);
@@ -120,6 +125,21 @@ namespace Slavers.Tests
 			Assert.Equal("HaulToCell", p.CurJob.def.defName);
 			World.TickUntil(() => p.CurJob == null);
 			Assert.Equal(new IntVec3(11, 0, 10), stored.Position);
+		}
+
+		[Fact]
+		public void HoppersAreFilledFromTheShelfNeverFromEachOther()
+		{
+			World.New();
+			Atm(12);
+			World.Spawn("Money_Hopper", 10, 11);
+			Thing other = World.Spawn("Silver", 10, 11, 20), own = Find.ThingGrid.ThingsAt(new IntVec3(11, 0, 10)).Single(t => t.def == ThingDefOf.Silver);
+			World.Spawn("Shelf", 15, 15);
+			Thing stored = World.Spawn("Silver", 15, 15, 200);
+			World.Colonist(3, 3);
+			World.Tick(600);
+			Assert.Equal(new[] { own.Position, other.Position }, new[] { new IntVec3(11, 0, 10), new IntVec3(10, 0, 11) });
+			Assert.Contains(stored.Position, new[] { own.Position, other.Position });
 		}
 
 		[Fact]
