@@ -71,7 +71,8 @@ namespace Verse
 			}
 			pather.PatherTick();
 			jobs.JobTrackerTick();
-			Thing food = needs.food.ShouldTrySatisfy && Spawned ? this.GetRoom().AllContainedThings.FirstOrDefault(t => t.def.IsFood) : null;
+			Room room = needs.food.ShouldTrySatisfy ? this.GetRoom() : null;
+			Thing food = room == null ? null : Find.ListerThings.AllThings.FirstOrDefault(t => t.def.IsFood && t.GetRoom() == room);
 			if (food == null) return;
 			needs.food.CurLevel = Math.Min(Need_Food.MaxLevel, needs.food.CurLevel + food.def.nutrition);
 			food.SplitOff(1).Destroy();
@@ -117,14 +118,15 @@ namespace Verse
 				Scribe_Values.LookValue(ref level, "skill" + sd.defName, -1);
 				if (Scribe.mode == LoadSaveMode.LoadingVars && level >= 0) skills.skills.Add(new SkillRecord { def = sd, level = level });
 			}
-			List<Thing> worn = apparel.WornApparel.Cast<Thing>().ToList(), equipped = equipment.Primary == null ? new List<Thing>() : new List<Thing> { equipment.Primary };
+			List<Thing> worn = apparel.WornApparel.Cast<Thing>().ToList(), carried = inventory.container.innerList.ToList();
+			List<Thing> equipped = equipment.Primary == null ? new List<Thing>() : new List<Thing> { equipment.Primary };
 			Scribe.LookThings(worn, "apparel");
 			Scribe.LookThings(equipped, "equipment");
-			Scribe.LookThings(inventory.container.innerList, "inventory");
+			Scribe.LookThings(carried, "inventory");
 			if (Scribe.mode != LoadSaveMode.LoadingVars) return;
 			foreach (Apparel a in worn) apparel.Wear(a);
 			foreach (Equipment e in equipped) equipment.AddEquipment(e);
-			foreach (Thing t in inventory.container.innerList) t.holder = inventory.container;
+			foreach (Thing t in carried) inventory.container.TryAdd(t);
 		}
 
 		public override string ToString() { return Name; }
