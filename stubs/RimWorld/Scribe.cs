@@ -36,7 +36,7 @@ namespace Verse
 			return id != null && loaded.TryGetValue(id, out r) ? r : null;
 		}
 
-		// Things held by a thing (worn, equipped, carried in the inventory), saved inside its node.
+		// Things saved inside the current node: the map's things, or what a pawn wears, wields or carries.
 		public static void LookThings(List<Thing> list, string label)
 		{
 			XmlElement parent = curNode;
@@ -79,11 +79,9 @@ namespace Verse
 			Write("ticksGame", Find.TickManager.TicksGame.ToString());
 			Write("size", map.Size.ToString());
 			Write("roofed", string.Join(";", map.roofed));
-			XmlElement things = doc.CreateElement("things"), comps = doc.CreateElement("components");
-			root.AppendChild(things);
+			LookThings(map.listerThings.AllThings, "things");
+			XmlElement comps = doc.CreateElement("components");
 			root.AppendChild(comps);
-			foreach (Thing t in map.listerThings.AllThings)
-				Expose(Child(things, t.GetType()), t.ExposeData);
 			foreach (MapComponent c in map.components)
 				Expose(Child(comps, c.GetType()), c.ExposeData);
 			mode = LoadSaveMode.Inactive;
@@ -111,24 +109,18 @@ namespace Verse
 			loaded.Clear();
 			foreach (Faction f in game.factionManager.allFactions) loaded[f.GetUniqueLoadID()] = f;
 			mode = LoadSaveMode.LoadingVars;
-			var things = new List<KeyValuePair<Thing, XmlElement>>();
-			foreach (XmlElement li in root["things"].ChildNodes)
-			{
-				curNode = li;
-				Thing t = ThingMaker.MakeThing(DefDatabase<ThingDef>.GetNamed(Read("def")));
-				Expose(li, t.ExposeData);
-				loaded[t.GetUniqueLoadID()] = t;
-				things.Add(new KeyValuePair<Thing, XmlElement>(t, li));
-			}
+			var things = new List<Thing>();
+			LookThings(things, "things");
 			Thing.nextID = loaded.Values.OfType<Thing>().Select(t => t.thingIDNumber).DefaultIfEmpty(0).Max() + 1;
 			var comps = root["components"].ChildNodes.OfType<XmlElement>().Select(li =>
 				new KeyValuePair<MapComponent, XmlElement>(game.map.components.First(c => c.GetType().FullName == li.GetAttribute("Class")), li)).ToList();
 			foreach (var kv in comps) Expose(kv.Value, kv.Key.ExposeData);
 			mode = LoadSaveMode.ResolvingCrossRefs;
-			foreach (var kv in things) Expose(kv.Value, kv.Key.ExposeData);
+			curNode = root;
+			LookThings(things, "things");
 			foreach (var kv in comps) Expose(kv.Value, kv.Key.ExposeData);
 			mode = LoadSaveMode.Inactive;
-			foreach (var kv in things) GenSpawn.Spawn(kv.Key, kv.Key.Position);
+			foreach (Thing t in things) GenSpawn.Spawn(t, t.Position);
 		}
 	}
 
