@@ -57,7 +57,7 @@ namespace Slavers
 
                 Text.Font = GameFont.Small;
                 Widgets.Label(new Rect(10, 90, 100, 20), "Details");
-                Widgets.DrawLineHorizontal(0, 110, size.y);
+                Widgets.DrawLineHorizontal(0, 110, size.x);
                 
                 RenderDetail(125, "Enslaved", 3 / 100f);
 

@@ -15,7 +15,9 @@ namespace Slavers {
                 Thing atm = null;
                 try {
                     atm = GenClosest.ClosestThingReachable(pawn.Position, ThingRequest.ForDef(bDef), PathMode.Touch,
-                                                                TraverseParms.For(pawn, Danger.Deadly, false), 9999f, SearchPredicate);
+                                                                TraverseParms.For(pawn, Danger.Deadly, false), 9999f, SearchPredicate)
+                        ?? GenClosest.ClosestThingReachable(pawn.Position, ThingRequest.ForDef(bDef), PathMode.Touch,
+                                                                TraverseParms.For(pawn, Danger.Deadly, false), 9999f, EmptySearchPredicate);
 
                 } catch (System.Exception e) {
                 }
@@ -48,6 +50,12 @@ namespace Slavers {
             }
 
             return null;
+        }
+
+        // A powered ATM with empty hoppers, to fill when no ATM has money.
+        private static bool EmptySearchPredicate(Thing t) {
+            Building_ATM b = (Building_ATM)t;
+            return b.Powered && !b.HasMoneyInHopper && Find.Reservations.ReserverOf(t, Faction.OfColony) == null;
         }
 
         private static bool SearchPredicate(Thing t) {

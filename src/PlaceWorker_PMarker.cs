@@ -11,10 +11,9 @@ namespace Slavers {
 
             if (room != null && room.TouchesMapEdge == false) {
 
-                // a room with beds must have prisoner beds
+                // a room with beds must have only prisoner beds
                 if (room.ContainedBeds.Count() > 0) {
-                    Building_Bed bed = room.ContainedBeds.ElementAt(0);
-                    if (bed.ForPrisoners == false) {
+                    if (room.ContainedBeds.Any(bed => bed.ForPrisoners == false)) {
                         return "Security Camera can't be placed in a room with colonist beds.";
                     } else {
                         return true;

@@ -1,3 +1,4 @@
+using System.Linq;
 using RimWorld;
 using Verse;
 using Verse.AI;
@@ -20,7 +21,7 @@ internal class Toil_EnslavePrisoner : Toil
                 }
 
                //Find the collar on that person and drop it if they have it
-               foreach (Thing item in prisPawn.apparel.WornApparel)
+               foreach (Thing item in prisPawn.apparel.WornApparel.ToArray())
                 {
                     if (item.def == DefDatabase<ThingDef>.GetNamed("SlaveCollar")) 
                     {

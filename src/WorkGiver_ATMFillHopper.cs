@@ -73,7 +73,7 @@ namespace Slavers
 			}
 
 			List<Thing> haulableFood = ((extantFoodDef == null) ?
-				Find.Map.listerThings.ThingsInGroup(ThingRequestGroup.ProcessorHopperable) :
+				Find.Map.listerThings.ThingsInGroup(ThingRequestGroup.HaulableEver) :
 				Find.Map.listerThings.ThingsOfDef(extantFoodDef));
 
 			for (int i = 0; i < haulableFood.Count; i++)

@@ -19,7 +19,7 @@ namespace Slavers {
             if (LanguageDatabase.activeLanguage != null) {
                 LanguageDatabase.activeLanguage.keyedReplacements.Remove("GameStartDialog");
                 LanguageDatabase.activeLanguage.keyedReplacements.Add("GameStartDialog", newGameStartMsg);
-                GameObject.Destroy(this);
+                GameObject.Destroy(gameObject);
             }
         }
 

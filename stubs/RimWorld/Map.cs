@@ -70,7 +70,7 @@ namespace Verse
 		public IEnumerable<Thing> ThingsAt(IntVec3 c) { return ThingsListAt(c).ToList(); }
 	}
 
-	public enum ThingRequestGroup { Undefined, Everything, Pawn, TurretOrTrap, AttackTarget, ProcessorHopperable }
+	public enum ThingRequestGroup { Undefined, Everything, Pawn, TurretOrTrap, AttackTarget, ProcessorHopperable, HaulableEver }
 
 	public struct ThingRequest
 	{
@@ -88,7 +88,8 @@ namespace Verse
 				case ThingRequestGroup.Pawn: return t is Pawn;
 				case ThingRequestGroup.TurretOrTrap: return t.def.eType == EntityType.Building_Turret;
 				case ThingRequestGroup.AttackTarget: return t is Pawn || t is Building;
-				case ThingRequestGroup.ProcessorHopperable: return t.def.category == ThingCategory.Item;
+				case ThingRequestGroup.ProcessorHopperable: return t.def.IsFood;
+				case ThingRequestGroup.HaulableEver: return t.def.category == ThingCategory.Item;
 			}
 			return false;
 		}

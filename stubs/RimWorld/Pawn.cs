@@ -206,7 +206,7 @@ namespace Verse
 		readonly Pawn pawn;
 		readonly List<Apparel> worn = new List<Apparel>();
 		public Pawn_ApparelTracker(Pawn p) { pawn = p; }
-		public List<Apparel> WornApparel { get { return worn.ToList(); } }
+		public List<Apparel> WornApparel { get { return worn; } }
 
 		public void Wear(Apparel a, bool dropReplacedApparel = true)
 		{

@@ -78,7 +78,7 @@ namespace UnityEngine
 
 	public class Object
 	{
-		public static void Destroy(Object o) { MonoBehaviour.live.Remove(o as MonoBehaviour); }
+		public static void Destroy(Object o) { if (o is GameObject) ((GameObject)o).components.ForEach(Destroy); else MonoBehaviour.live.Remove(o as MonoBehaviour); }
 	}
 
 	public class Component : Object

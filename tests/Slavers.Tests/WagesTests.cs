@@ -90,6 +90,21 @@ namespace Slavers.Tests
 		}
 
 		[Fact]
+		public void DuePawnFillsTheEmptyHopperFromTheShelfAndIsPaid()
+		{
+			World.New();
+			Building_ATM atm = Atm(0);
+			World.Spawn("Shelf", 15, 15);
+			World.Spawn("Silver", 15, 15, 200);
+			Pawn p = World.Colonist(3, 3);
+			Find.TickManager.ticksGameInt = 288000 * 2 + 1;
+			JobPackage fill = DefDatabase<ThinkTreeDef>.GetNamed("Humanlike").thinkRoot.subNodes.OfType<JobGiver_GetPay>().Single().TryIssueJobPackage(p);
+			Assert.Equal("HaulToCell", fill?.job.def.defName);
+			World.TickUntil(() => p.GetComp<CompExpectsWages>().lastPaidTick > 288000 * 2);
+			Assert.Equal(200 - PayCalculator.CalculatePay(p), atm.TotalValueOfMoneyInHoppers());
+		}
+
+		[Fact]
 		public void DispenseUsesUpShortStacksAndRoundsUpWholeUnits()
 		{
 			World.New();
