@@ -48,8 +48,8 @@ namespace Slavers
 			Find.History.AddGameEvent(visitorDesc, GameEventType.Misc, true, list[0], string.Empty);
 
 			IntVec3 randomChillNearColonySpot = RCellFinder.RandomChillNearColonySpot(list[0].Position);
-			StateGraph pOI = GraphMaker.VisitColonyGraph(parms.faction, randomChillNearColonySpot);
-			BrainMaker.MakeNewBrain(parms.faction, pOI, list);
+			StateGraph visitGraph = GraphMaker.VisitColonyGraph(parms.faction, randomChillNearColonySpot);
+			BrainMaker.MakeNewBrain(parms.faction, visitGraph, list);
 
 			return true;
 		}

@@ -32,14 +32,13 @@ internal class JobDriver_HaulPrisonerToCell : JobDriver_HaulToCell
 
         yield return Toils_Goto.GotoThing(TargetIndex.A, PathMode.ClosestTouch).FailOn(delegate
         {
-            Pawn adjustedPawn = this.pawn;
-            Job curJob = adjustedPawn.jobs.curJob;
+            Job curJob = this.pawn.jobs.curJob;
             if (curJob.haulMode != HaulMode.ToCellStorage)
             {
                 return false;
             }
             Thing thing = curJob.GetTarget(TargetIndex.A).Thing;
-            IntVec3 cell = adjustedPawn.jobs.curJob.GetTarget(TargetIndex.B).Cell;
+            IntVec3 cell = curJob.GetTarget(TargetIndex.B).Cell;
             if (StoreUtility.IsValidStorageFor(cell, thing))
             {
                 return false;

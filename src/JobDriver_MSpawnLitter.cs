@@ -16,13 +16,13 @@ namespace Slavers {
 
             var toil = new Toil();
 
-            toil.initAction = DOREPLACE;
+            toil.initAction = SpawnLitter;
             toil.defaultCompleteMode = ToilCompleteMode.Instant;
 
             yield return toil;
         }
 
-        private void DOREPLACE() {
+        private void SpawnLitter() {
             FilthMaker.MakeFilth(this.pawn.Position, ThingDef.Named("FilthGraffiti"), 1);
         }
     }

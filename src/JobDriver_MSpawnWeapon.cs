@@ -16,13 +16,13 @@ namespace Slavers {
 
             var toil = new Toil();
 
-            toil.initAction = DOREPLACE;
+            toil.initAction = SpawnWeapon;
             toil.defaultCompleteMode = ToilCompleteMode.Instant;
 
             yield return toil;
         }
 
-        private void DOREPLACE() {
+        private void SpawnWeapon() {
             int percentage = Rand.Range(0, 100);
 
             Thing spawnWep = null;

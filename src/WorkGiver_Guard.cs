@@ -42,14 +42,14 @@ namespace Slavers
 				return null;
 			}
 
-			CompMischeviousPawn SDcomp = prisoner.GetComp<CompMischeviousPawn>();
-			if (SDcomp == null)
+			CompMischeviousPawn disciplineComp = prisoner.GetComp<CompMischeviousPawn>();
+			if (disciplineComp == null)
 			{
 				return null;
 			}
 
 			int ticksGame = Find.TickManager.TicksGame;
-			if (!SDcomp.isDisciplined(ticksGame) && SDcomp.interactionMode == SLAVE_INTERACTIONS.BEATING)
+			if (!disciplineComp.isDisciplined(ticksGame) && disciplineComp.interactionMode == SLAVE_INTERACTIONS.BEATING)
 			{
 				if (!prisoner.Downed && RestUtility.Awake(prisoner))
 				{
@@ -63,7 +63,7 @@ namespace Slavers
 				}
 			}
 
-			if (SDcomp.interactionMode == SLAVE_INTERACTIONS.EXECUTION)
+			if (disciplineComp.interactionMode == SLAVE_INTERACTIONS.EXECUTION)
 			{
 				if (guardPawn.CanReserveAndReach(t, ReservationType.Use, PathMode.Touch, Danger.Some))
 				{
@@ -71,18 +71,18 @@ namespace Slavers
 				}
 			}
 
-			if (SDcomp.interactionMode == SLAVE_INTERACTIONS.FREEDOM)
+			if (disciplineComp.interactionMode == SLAVE_INTERACTIONS.FREEDOM)
 			{
 				if (!prisoner.Downed && RestUtility.Awake(prisoner))
 				{
 					if (guardPawn.CanReserveAndReach(t, ReservationType.Total, PathMode.Touch, Danger.Some))
 					{
-						IntVec3 intVec;
-						if (!RCellFinder.TryFindPrisonerReleaseCell(prisoner, guardPawn, out intVec))
+						IntVec3 releaseCell;
+						if (!RCellFinder.TryFindPrisonerReleaseCell(prisoner, guardPawn, out releaseCell))
 						{
 							return null;
 						}
-						return new Job(DefDatabase<JobDef>.GetNamed("ReleaseSlave"),prisoner, intVec) { maxNumToCarry = 1 };
+						return new Job(DefDatabase<JobDef>.GetNamed("ReleaseSlave"),prisoner, releaseCell) { maxNumToCarry = 1 };
 					}
 				}
 			}

@@ -69,29 +69,29 @@ namespace Slavers
 							}
 						}
 
-						bool flag = prisoner.ownership.ownedBed != null && RoomQuery.RoomAt(prisoner.ownership.ownedBed.Position) != RoomQuery.RoomAt(prisoner.Position);
-						bool flag2 = false;
-						if (!flag)
+						bool ownedBedElsewhere = prisoner.ownership.ownedBed != null && RoomQuery.RoomAt(prisoner.ownership.ownedBed.Position) != RoomQuery.RoomAt(prisoner.Position);
+						bool freePrisonBedInRoom = false;
+						if (!ownedBedElsewhere)
 						{
 							Room room = prisoner.GetRoom();
 							if (room != null && !room.TouchesMapEdge)
 							{
-								foreach (Building_Bed building_Bed in room.ContainedBeds)
+								foreach (Building_Bed bed in room.ContainedBeds)
 								{
-									if (building_Bed.ForPrisoners && (building_Bed.owner == null || building_Bed.owner == prisoner) && (building_Bed.CurOccupant == null || building_Bed.CurOccupant == prisoner) && !building_Bed.Medical)
+									if (bed.ForPrisoners && (bed.owner == null || bed.owner == prisoner) && (bed.CurOccupant == null || bed.CurOccupant == prisoner) && !bed.Medical)
 									{
-										flag2 = true;
+										freePrisonBedInRoom = true;
 										break;
 									}
 								}
 							}
 						}
-						if ((flag || !flag2) && !prisoner.GetRoom().isPrisonCell && prisoner.GetRoom().CellCount > 1)
+						if ((ownedBedElsewhere || !freePrisonBedInRoom) && !prisoner.GetRoom().isPrisonCell && prisoner.GetRoom().CellCount > 1)
 						{
-							Building_Bed building_Bed2 = RestUtility.FindBedFor(prisoner, wardenPawn, true, false, false);
-							if (building_Bed2 != null)
+							Building_Bed prisonerBed = RestUtility.FindBedFor(prisoner, wardenPawn, true, false, false);
+							if (prisonerBed != null)
 							{
-								Job job = new Job(JobDefOf.EscortPrisonerToBed, prisoner, building_Bed2)
+								Job job = new Job(JobDefOf.EscortPrisonerToBed, prisoner, prisonerBed)
 								{
 									maxNumToCarry = 1
 								};
@@ -102,10 +102,10 @@ namespace Slavers
 				}
 				if (((prisoner.Downed || prisoner.healthTracker.PrisonerShouldStayInBedBecauseSick) && !prisoner.InBed()) && wardenPawn.CanReserve(prisoner, ReservationType.Total))
 				{
-					Thing thing = RestUtility.FindBedFor(prisoner, wardenPawn, true, true, false);
-					if (thing != null && prisoner.CanReserve(thing, ReservationType.Total))
+					Thing medicalBed = RestUtility.FindBedFor(prisoner, wardenPawn, true, true, false);
+					if (medicalBed != null && prisoner.CanReserve(medicalBed, ReservationType.Total))
 					{
-						return new Job(JobDefOf.TakeWoundedPrisonerToBed, prisoner, thing)
+						return new Job(JobDefOf.TakeWoundedPrisonerToBed, prisoner, medicalBed)
 						{
 							maxNumToCarry = 1
 						};
@@ -116,14 +116,14 @@ namespace Slavers
 				if (prisoner.guest.getsFood && prisoner.needs.food.ShouldTrySatisfy)
 				{
 					ThingDef foodDef;
-					Thing thing2 = FoodUtility.BestFoodSourceFor(wardenPawn, prisoner, true, out foodDef);
-					if (thing2 != null)
+					Thing food = FoodUtility.BestFoodSourceFor(wardenPawn, prisoner, true, out foodDef);
+					if (food != null)
 					{
 						if (prisoner.Downed || (prisoner.InBed() && prisoner.CurrentBed().Medical))
 						{
 							if (wardenPawn.CanReserve(prisoner, ReservationType.Ingest))
 							{
-								return new Job(JobDefOf.FeedPatient, thing2, prisoner)
+								return new Job(JobDefOf.FeedPatient, food, prisoner)
 								{
 									maxNumToCarry = FoodUtility.WillEatStackCountOf(prisoner, foodDef),
 								};
@@ -131,46 +131,46 @@ namespace Slavers
 						}
 						else
 						{
-							bool flag3 = false;
+							bool enoughFood = false;
 							if (prisoner.carryHands.CarriedThing != null && FoodUtility.NutritionAvailableFromFor(prisoner.carryHands.CarriedThing, prisoner) > 0)
 							{
-								flag3 = true;
+								enoughFood = true;
 							}
-							if (!flag3)
+							if (!enoughFood)
 							{
-								float num2 = 0f;
-								float num3 = 0f;
-								Room room2 = RoomQuery.RoomAt(prisoner.Position);
-								if (room2 != null)
+								float nutritionWanted = 0f;
+								float nutritionInRoom = 0f;
+								Room prisonerRoom = RoomQuery.RoomAt(prisoner.Position);
+								if (prisonerRoom != null)
 								{
-									foreach (Thing thing3 in room2.AllContainedThings)
+									foreach (Thing thingInRoom in prisonerRoom.AllContainedThings)
 									{
-										float num4 = FoodUtility.NutritionAvailableFromFor(thing3, prisoner);
-										num3 += num4;
-										Pawn pawn2 = thing3 as Pawn;
-										if (pawn2 != null)
+										float nutrition = FoodUtility.NutritionAvailableFromFor(thingInRoom, prisoner);
+										nutritionInRoom += nutrition;
+										Pawn pawnInRoom = thingInRoom as Pawn;
+										if (pawnInRoom != null)
 										{
-											if (pawn2.IsPrisonerOfColony)
+											if (pawnInRoom.IsPrisonerOfColony)
 											{
-												if (pawn2.needs.food.ShouldTrySatisfy && (pawn2.carryHands.CarriedThing == null || !pawn2.RaceProps.CanEat(pawn2.carryHands.CarriedThing)))
+												if (pawnInRoom.needs.food.ShouldTrySatisfy && (pawnInRoom.carryHands.CarriedThing == null || !pawnInRoom.RaceProps.CanEat(pawnInRoom.carryHands.CarriedThing)))
 												{
-													num2 += pawn2.needs.food.NutritionWanted;
+													nutritionWanted += pawnInRoom.needs.food.NutritionWanted;
 												}
 											}
 										}
 									}
 								}
-								if (num3 >= num2 - 50.0)
+								if (nutritionInRoom >= nutritionWanted - 50.0)
 								{
-									flag3 = true;
+									enoughFood = true;
 								}
 							}
-							if (!flag3 && wardenPawn.CanReserve(t, ReservationType.Ingest))
+							if (!enoughFood && wardenPawn.CanReserve(t, ReservationType.Ingest))
 							{
-								Job job = new Job(JobDefOf.DeliverFood, thing2, prisoner)
+								Job job = new Job(JobDefOf.DeliverFood, food, prisoner)
 								{
 									maxNumToCarry = FoodUtility.WillEatStackCountOf(prisoner, foodDef),
-									targetC = RCellFinder.SpotToEatStandingNear(prisoner, thing2)
+									targetC = RCellFinder.SpotToEatStandingNear(prisoner, food)
 								};
 								return job;
 							}
@@ -182,12 +182,12 @@ namespace Slavers
 				{
 					if (!prisoner.Downed && prisoner.Awake())
 					{
-						IntVec3 intVec;
-						if (!RCellFinder.TryFindPrisonerReleaseCell(prisoner, wardenPawn, out intVec))
+						IntVec3 releaseCell;
+						if (!RCellFinder.TryFindPrisonerReleaseCell(prisoner, wardenPawn, out releaseCell))
 						{
 							return null;
 						}
-						Job job = new Job(JobDefOf.ReleasePrisoner, prisoner, intVec);
+						Job job = new Job(JobDefOf.ReleasePrisoner, prisoner, releaseCell);
 						job.maxNumToCarry = 1;
 						return job;
 					}

@@ -7,14 +7,14 @@ namespace Slavers {
     public class ModInitializer : ITab {
         public ModInitializer() {
             UnityEngine.GameObject obj = new UnityEngine.GameObject();
-            obj.AddComponent<initter>();
+            obj.AddComponent<GameStartMessageSetter>();
         }
 
         protected override void FillTab() {
         }
     }
 
-    public class initter : MonoBehaviour {
+    public class GameStartMessageSetter : MonoBehaviour {
         void Update() {
             if (LanguageDatabase.activeLanguage != null) {
                 LanguageDatabase.activeLanguage.keyedReplacements.Remove("GameStartDialog");
