@@ -34,7 +34,7 @@ namespace Slavers
             var ldr = Find.ListerPawns;
             var ps = ldr.FreeColonists.InRandomOrder();
             int nIndex = 0;
-            int nMaxEnslave = Rand.Range(3, 5);
+            int nMaxFree = Rand.Range(3, 5);
 
             string strText = "";
 
@@ -54,7 +54,7 @@ namespace Slavers
                         return false;
                 }
             }
-            while (nIndex < nMaxEnslave && nIndex < ps.Count());
+            while (nIndex < nMaxFree && nIndex < ps.Count());
 
             if (nIndex == 0) return false;
 

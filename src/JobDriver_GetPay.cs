@@ -30,23 +30,23 @@ internal class JobDriver_GetPay : JobDriver
         yield return Toils_General.Wait(300);
 
         //Interact With ATM
-        Toil EatMoneyFromDispenser = new Toil();
+        Toil takeMoneyFromDispenser = new Toil();
 
-        EatMoneyFromDispenser.initAction = delegate
+        takeMoneyFromDispenser.initAction = delegate
         {
-            Building_ATM theATM = (Building_ATM)EatMoneyFromDispenser.actor.CurJob.GetTarget(TargetIndex.A).Thing;
+            Building_ATM theATM = (Building_ATM)takeMoneyFromDispenser.actor.CurJob.GetTarget(TargetIndex.A).Thing;
 
-            bool atmHadMoney = theATM.DispenseMoney(PayCalculator.CalculatePay(EatMoneyFromDispenser.actor));
+            bool atmHadMoney = theATM.DispenseMoney(PayCalculator.CalculatePay(takeMoneyFromDispenser.actor));
 
             if (!atmHadMoney)
             {
-                EatMoneyFromDispenser.actor.jobs.EndCurrentJob(JobCondition.Incompletable);
+                takeMoneyFromDispenser.actor.jobs.EndCurrentJob(JobCondition.Incompletable);
             }
 
         };
-        EatMoneyFromDispenser.defaultCompleteMode = ToilCompleteMode.Instant;
+        takeMoneyFromDispenser.defaultCompleteMode = ToilCompleteMode.Instant;
 
-        yield return EatMoneyFromDispenser;
+        yield return takeMoneyFromDispenser;
 
         Toil setLastPayTick = new Toil();
 

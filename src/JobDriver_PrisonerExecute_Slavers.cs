@@ -18,10 +18,10 @@ namespace Slavers
             var toil = new Toil();
             toil.initAction = delegate
             {
-                var pawn = (Pawn) GetActor().CurJob.targetA.Thing;
-                var partsDng = new BodyPartDamageInfo(pawn.healthTracker.hediffSet.GetBrain());
-                pawn.TakeDamage(new DamageInfo(DamageDefOf.Blunt, 999, GetActor(), partsDng));
-                ThoughtUtility.GiveThoughtsForPrisonerExecuted(pawn);
+                var prisoner = (Pawn) GetActor().CurJob.targetA.Thing;
+                var brainPart = new BodyPartDamageInfo(prisoner.healthTracker.hediffSet.GetBrain());
+                prisoner.TakeDamage(new DamageInfo(DamageDefOf.Blunt, 999, GetActor(), brainPart));
+                ThoughtUtility.GiveThoughtsForPrisonerExecuted(prisoner);
             };
             toil.defaultCompleteMode = ToilCompleteMode.Instant;
             yield return toil;

@@ -24,7 +24,7 @@ internal class ThoughtWorker_SlaveDisciplineTicker : ThoughtWorker
         }
 
 
-        //if the slave mischevious last check was less than a fifth of a day ago, don't do anything
+        //if the slave mischevious last check was less than half a day ago, don't do anything
         const int DISCIPLINE_CHECK_INTERVAL = 12000;
         int now = Find.TickManager.TicksGame;
 
@@ -56,17 +56,17 @@ internal class ThoughtWorker_SlaveDisciplineTicker : ThoughtWorker
 
                 comp.chanceForMischeif = Math.Min(comp.chanceForMischeif, 100); //don't go above 100
 
-                int nextValsTotal = 0;
+                int bonusTotal = 0;
 
-                nextValsTotal += comp.CalcFactionPrisonerBonus(pawn);
+                bonusTotal += comp.CalcFactionPrisonerBonus(pawn);
 
-                nextValsTotal += comp.CalcNoCollarBonus(pawn);
+                bonusTotal += comp.CalcNoCollarBonus(pawn);
 
-                nextValsTotal += comp.CalcArmedBonus(pawn);
+                bonusTotal += comp.CalcArmedBonus(pawn);
 
-                nextValsTotal += comp.CalcOutsideBonus(pawn);
+                bonusTotal += comp.CalcOutsideBonus(pawn);
 
-                comp.chanceForMischeif = comp.chanceForMischeif + nextValsTotal;
+                comp.chanceForMischeif = comp.chanceForMischeif + bonusTotal;
 
             }
 

@@ -25,15 +25,15 @@ internal class Toil_EnslavePrisoner : Toil
                 {
                     if (item.def == DefDatabase<ThingDef>.GetNamed("SlaveCollar")) 
                     {
-                        RimWorld.Apparel myColarApparel = item as Apparel;
+                        RimWorld.Apparel collarApparel = item as Apparel;
 
                         RimWorld.Apparel droppedApparel;
-                        prisPawn.apparel.TryDrop(myColarApparel, out droppedApparel, prisPawn.Position, true);
+                        prisPawn.apparel.TryDrop(collarApparel, out droppedApparel, prisPawn.Position, true);
                     }
                 }
 
                 //Unenslave the pawn using compMischeivousprisoner
-                //RemoveEmbeddedApparel = true, and Sell = true in this mod usage.
+                //doPanicFlee = true, and ignoreNotSlave = true in this mod usage.
                 comp.UnEnslavePawn(prisPawn, true, true);
 
             },
@@ -72,24 +72,24 @@ internal class Toil_EnslavePrisoner : Toil
 
                     targetPawn.apparel.Wear(collarApparel, true);
 
-                    CompSlavers wage = targetPawn.GetComp<CompSlavers>();
+                    CompSlavers slaverComp = targetPawn.GetComp<CompSlavers>();
 
-                    CompMischeviousPawn secondaryComp = targetPawn.GetComp<CompMischeviousPawn>();
+                    CompMischeviousPawn mischiefComp = targetPawn.GetComp<CompMischeviousPawn>();
 
-                    if (wage != null)
+                    if (slaverComp != null)
                     {
                         if (targetPawn.Faction == Faction.OfColony)
                         {
-                            wage.originalFaction = null;
-                            wage.originalPawnKind = targetPawn.kindDef;
+                            slaverComp.originalFaction = null;
+                            slaverComp.originalPawnKind = targetPawn.kindDef;
                             targetPawn.SetJailerFaction(null);
                         }
                         else
                         {
 
 
-                            wage.originalPawnKind = targetPawn.kindDef;
-                            wage.originalFaction = targetPawn.Faction;
+                            slaverComp.originalPawnKind = targetPawn.kindDef;
+                            slaverComp.originalFaction = targetPawn.Faction;
 
 
                             targetPawn.SetFaction(Faction.OfColony);
@@ -102,12 +102,12 @@ internal class Toil_EnslavePrisoner : Toil
                     }
 
                     targetPawn.kindDef = PawnKindDefOf.Slave;
-                    if (secondaryComp != null)
+                    if (mischiefComp != null)
                     {
-                        if (secondaryComp.originalEnslavementDate == 0)
+                        if (mischiefComp.originalEnslavementDate == 0)
                         {
-                            secondaryComp.originalEnslavementDate = Find.TickManager.TicksGame;
-                            secondaryComp.SetDisciplined(CompMischeviousPawn.DISCIPLINE_DAY * 12, "Newly enslaved");//newly enslaved pawns get a bit of a "free pass" for their first punishment
+                            mischiefComp.originalEnslavementDate = Find.TickManager.TicksGame;
+                            mischiefComp.SetDisciplined(CompMischeviousPawn.DISCIPLINE_DAY * 12, "Newly enslaved");//newly enslaved pawns get a bit of a "free pass" for their first punishment
                         }
                     }
                 }

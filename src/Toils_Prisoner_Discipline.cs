@@ -103,14 +103,14 @@ namespace Slavers
             {
                 initAction = delegate
                 {
-                    Pawn guardPawn = (Pawn)toil.actor.jobs.curJob.GetTarget(p).Thing;
+                    Pawn prisonerPawn = (Pawn)toil.actor.jobs.curJob.GetTarget(p).Thing;
 
-                    if (guardPawn.guest == null)
+                    if (prisonerPawn.guest == null)
                     {
                         return;
                     }
 
-                    guardPawn.guest.lastWardenVisitTime = Find.TickManager.TicksGame + ticksOffset;
+                    prisonerPawn.guest.lastWardenVisitTime = Find.TickManager.TicksGame + ticksOffset;
 
                 },
                 defaultCompleteMode = ToilCompleteMode.Instant

@@ -39,23 +39,23 @@ namespace Slavers
 				return null;
 			}
 
-			int stockpiledSilver = 0;
-			ThingDef extantFoodDef = null;
+			int stockpiledMoney = 0;
+			ThingDef extantMoneyDef = null;
 			List<Thing> thingsOnTop = Find.ThingGrid.ThingsListAt(thing.Position);
 			for (int i = 0; i < thingsOnTop.Count; i++)
 			{
 				Thing thingOnTop = thingsOnTop[i];
 				if (thingOnTop.def.Equals(ThingDefOf.Silver) || thingOnTop.def.Equals(ThingDef.Named("Gold")))
 				{
-					extantFoodDef = thingOnTop.def;
-					stockpiledSilver += thingOnTop.stackCount;
+					extantMoneyDef = thingOnTop.def;
+					stockpiledMoney += thingOnTop.stackCount;
 					
 				}
 			}
 
-			if (stockpiledSilver <= 25)
+			if (stockpiledMoney <= 25)
 			{
-				return WorkGiver_ATMFillHopper.HopperFillJobFor(pawn, sgp, extantFoodDef);
+				return WorkGiver_ATMFillHopper.HopperFillJobFor(pawn, sgp, extantMoneyDef);
 			}
 
 			JobFailReason.Is(Translator.Translate("AlreadyFilledLower"));
@@ -63,7 +63,7 @@ namespace Slavers
 			
 		}
 
-		public static Job HopperFillJobFor(Pawn pawn, SlotGroupParent sgp, ThingDef extantFoodDef)
+		public static Job HopperFillJobFor(Pawn pawn, SlotGroupParent sgp, ThingDef extantMoneyDef)
 		{
 			Building b = sgp as Building;
 
@@ -72,18 +72,18 @@ namespace Slavers
 				return null;
 			}
 
-			List<Thing> haulableFood = ((extantFoodDef == null) ?
+			List<Thing> haulableMoney = ((extantMoneyDef == null) ?
 				Find.Map.listerThings.ThingsInGroup(ThingRequestGroup.HaulableEver) :
-				Find.Map.listerThings.ThingsOfDef(extantFoodDef));
+				Find.Map.listerThings.ThingsOfDef(extantMoneyDef));
 
-			for (int i = 0; i < haulableFood.Count; i++)
+			for (int i = 0; i < haulableMoney.Count; i++)
 			{
-				Thing nextFood = haulableFood[i];
-				if ((nextFood.def.Equals(ThingDefOf.Silver) || nextFood.def.Equals(ThingDef.Named("Gold"))) && (extantFoodDef == null || nextFood.def == extantFoodDef)) 
+				Thing nextMoney = haulableMoney[i];
+				if ((nextMoney.def.Equals(ThingDefOf.Silver) || nextMoney.def.Equals(ThingDef.Named("Gold"))) && (extantMoneyDef == null || nextMoney.def == extantMoneyDef)) 
 				{
-					if (HaulAIUtility.PawnCanAutomaticallyHaul(pawn, nextFood) && Find.SlotGroupManager.SlotGroupAt(b.Position).Settings.AllowedToAccept(nextFood) && HaulAIUtility.StoragePriorityAtFor(nextFood.Position, nextFood) < sgp.GetSlotGroup().Settings.Priority)
+					if (HaulAIUtility.PawnCanAutomaticallyHaul(pawn, nextMoney) && Find.SlotGroupManager.SlotGroupAt(b.Position).Settings.AllowedToAccept(nextMoney) && HaulAIUtility.StoragePriorityAtFor(nextMoney.Position, nextMoney) < sgp.GetSlotGroup().Settings.Priority)
 					{
-						Job job = HaulAIUtility.HaulMaxNumToCellJob(pawn, nextFood, b.Position, true);
+						Job job = HaulAIUtility.HaulMaxNumToCellJob(pawn, nextMoney, b.Position, true);
 						if (job != null)
 						{
 							return job;
