@@ -132,7 +132,7 @@ namespace Slavers
 				{
 					// The amount owed is rounded up to whole units, e.g. owing 25 from units worth
 					// 2 each takes CeilToInt(12.5) = 13 units.
-					int amountToTake = Mathf.CeilToInt((float)amountToPay / (float)money.MarketValue);
+					int amountToTake = Mathf.CeilToInt(amountToPay / money.MarketValue);
 					money.SplitOff(amountToTake);
 					def.building.soundDispense.PlayOneShot(base.Position);
 					return true;

@@ -40,7 +40,7 @@ namespace Slavers
 				return "0s";
 			}
 			// e.g. 36000 ticks remaining gives 1.5, shown as "1.5 days".
-			double rawdays = ((double)undisciplinedAfterTick - (double)ticksNow) / DISCIPLINE_DAY;
+			double rawdays = ((double)undisciplinedAfterTick - ticksNow) / DISCIPLINE_DAY;
 			string formattedValue = String.Format("{0:0.#}", rawdays);
 			if (formattedValue.Equals("1"))
 			{
@@ -66,9 +66,9 @@ namespace Slavers
 				Pawn pawn = this.parent as Pawn;
 				if (pawn != null)
 				{
-					if ((pawn as Pawn).mindState.broken.CurStateDef == DefDatabase<BrokenStateDef>.GetNamed("slacking"))
+					if (pawn.mindState.broken.CurStateDef == DefDatabase<BrokenStateDef>.GetNamed("slacking"))
 					{
-						(pawn as Pawn).mindState.broken.Reset();
+						pawn.mindState.broken.Reset();
 					}
 				}
 				this.undisciplinedAfterTick = targetTime;
@@ -104,14 +104,14 @@ namespace Slavers
 				}
 			}
 			// One point for every three matching pawns, rounded down, e.g. 7 pawns give 2.
-			return Mathf.FloorToInt((float)num / 3f);
+			return Mathf.FloorToInt(num / 3f);
 		}
 
 		public int CalcNoCollarBonus(Pawn p)
 		{
 			foreach (Thing current in p.apparel.WornApparel)
 			{
-				if ((ThingDef)current.def == ThingDef.Named("SlaveCollar"))
+				if (current.def == ThingDef.Named("SlaveCollar"))
 				{
 					return 0;
 				}

@@ -58,8 +58,7 @@ internal class JobDriver_GetPay : JobDriver
 
     private void UpdateLastPayTime()
     {
-        Pawn getsPaid = this.pawn;
-        getsPaid.GetComp<CompExpectsWages>().lastPaidTick = Find.TickManager.TicksGame;
+        this.pawn.GetComp<CompExpectsWages>().lastPaidTick = Find.TickManager.TicksGame;
     }
 }
 }

@@ -40,11 +40,7 @@ namespace Slavers {
                         return WorkGiver_ATMFillHopper.HopperFillJobFor(pawn, hopperAs, null);
                     }
                 } else if ( atmD != null && atmD.HasMoneyInHopper && atmD.TotalValueOfMoneyInHoppers() > PayCalculator.CalculatePay(pawn)) {
-                    Job job = new Job(DefDatabase<JobDef>.GetNamed("GetPay"), atm);
-                    if (job == null) {
-                        return null;
-                    }
-                    return job;
+                    return new Job(DefDatabase<JobDef>.GetNamed("GetPay"), atm);
                 }
 
             }

@@ -62,7 +62,6 @@ namespace Slavers {
                 } catch (System.Exception e) {
                 }
                 if (turret != null) {
-                    Building building = turret as Building;
                     return new Job(DefDatabase<JobDef>.GetNamed("Mischeif_DisableTurret"), turret);
                 }
             }

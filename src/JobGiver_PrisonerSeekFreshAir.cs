@@ -18,8 +18,7 @@ namespace Slavers {
                 var cabinFeverThoughts = pawn.needs.mood.thoughts.ThoughtsOfDef(ThoughtDef.Named("CabinFever"));
 
                 foreach ( var thought in cabinFeverThoughts) {
-                    Thing t;
-                    t = GenClosest.ClosestThingReachable(pawn.Position, ThingRequest.ForGroup(ThingRequestGroup.TurretOrTrap),
+                    Thing t = GenClosest.ClosestThingReachable(pawn.Position, ThingRequest.ForGroup(ThingRequestGroup.TurretOrTrap),
                                                                 PathMode.ClosestTouch,
                                                                 TraverseParms.For(pawn, Danger.Deadly, false), 1000f, SearchPredicate);
 

@@ -1,16 +1,12 @@
 using RimWorld;
 using System;
-using System.Diagnostics;
 using System.Linq;
 using Verse;
 
 namespace Slavers {
     public class NonTickBasedThoughtWorker : ThoughtWorker {
         public override ThoughtState CurrentState(Pawn p) {
-            var st = Environment.StackTrace;
-            var contains = st.Contains("ThoughtInterval");
-            if (contains) {
-                var frame = new StackFrame();
+            if (Environment.StackTrace.Contains("ThoughtInterval")) {
                 return ThoughtState.Inactive;
             }
 

@@ -25,10 +25,8 @@ internal class Toil_EnslavePrisoner : Toil
                 {
                     if (item.def == DefDatabase<ThingDef>.GetNamed("SlaveCollar")) 
                     {
-                        RimWorld.Apparel collarApparel = item as Apparel;
-
                         RimWorld.Apparel droppedApparel;
-                        prisPawn.apparel.TryDrop(collarApparel, out droppedApparel, prisPawn.Position, true);
+                        prisPawn.apparel.TryDrop(item as Apparel, out droppedApparel, prisPawn.Position, true);
                     }
                 }
 

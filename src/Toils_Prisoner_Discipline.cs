@@ -87,8 +87,7 @@ namespace Slavers
             {
                 initAction = delegate
                 {
-                    Pawn officer = toil.actor;
-                    officer.natives.TryMeleeAttack(toil.actor.CurJob.GetTarget(p).Thing);
+                    toil.actor.natives.TryMeleeAttack(toil.actor.CurJob.GetTarget(p).Thing);
                 },
                 defaultCompleteMode = ToilCompleteMode.Instant
             };

@@ -91,11 +91,10 @@ namespace Slavers
 							Building_Bed prisonerBed = RestUtility.FindBedFor(prisoner, wardenPawn, true, false, false);
 							if (prisonerBed != null)
 							{
-								Job job = new Job(JobDefOf.EscortPrisonerToBed, prisoner, prisonerBed)
+								return new Job(JobDefOf.EscortPrisonerToBed, prisoner, prisonerBed)
 								{
 									maxNumToCarry = 1
 								};
-								return job;
 							}
 						}
 					}
@@ -167,12 +166,11 @@ namespace Slavers
 							}
 							if (!enoughFood && wardenPawn.CanReserve(t, ReservationType.Ingest))
 							{
-								Job job = new Job(JobDefOf.DeliverFood, food, prisoner)
+								return new Job(JobDefOf.DeliverFood, food, prisoner)
 								{
 									maxNumToCarry = FoodUtility.WillEatStackCountOf(prisoner, foodDef),
 									targetC = RCellFinder.SpotToEatStandingNear(prisoner, food)
 								};
-								return job;
 							}
 						}
 					}

@@ -28,15 +28,11 @@ namespace Slavers.Other
 			{
 				foreach (Pawn pawn in Find.ListerPawns.PrisonersOfColony)
 				{
-					Pawn selectedPawn = null;
-
 					// Only the first matching prisoner matters, because the collar check returns
 					// either way; a single unforbidden collar anywhere silences the alert no
 					// matter how many prisoners are waiting.
 					if (pawn.guest.PrisonerIsSecure && (int)pawn.guest.interactionMode == WorkGiver_SlaverWarden.PRISONER_ENSLAVE)
 					{
-						selectedPawn = pawn;
-
 						foreach (Thing collar in Find.ListerThings.ThingsMatching(ThingRequest.ForDef(ThingDef.Named("SlaveCollar"))))
 						{
 							if (!collar.IsForbidden(Faction.OfColony))
@@ -45,7 +41,7 @@ namespace Slavers.Other
 							}
 						}
 
-						return AlertReport.CulpritIs(selectedPawn);
+						return AlertReport.CulpritIs(pawn);
 					}
 				}
 
