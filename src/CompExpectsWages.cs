@@ -37,7 +37,7 @@ namespace Slavers
 
 		public string TimeToNextPayday()
 		{
-			double rawdays = (this.lastPaidTick + 288000d - Find.TickManager.TicksGame) / 24000d;
+			double rawdays = (this.lastPaidTick + ThoughtWorker_GetPay.PAY_SATISFIED_DURATION - Find.TickManager.TicksGame) / 24000d;
 			if (rawdays <= 0.0)
 			{
 				return "0 days";
