@@ -82,9 +82,11 @@ namespace Slavers
 			int moneytotal = 0;
 			foreach (IntVec3 cell in GenAdj.CellsAdjacentCardinal(this))
 			{
+				if (!Find.ThingGrid.ThingsAt(cell).Any(t => t.def == moneyHopper))
+					continue;
 				foreach (Thing thing in Find.ThingGrid.ThingsAt(cell))
 				{
-					if ((thing.def.Equals(ThingDefOf.Silver) || thing.def.Equals(ThingDef.Named("Gold"))) && Find.ThingGrid.ThingsAt(cell).Any(t => t.def == moneyHopper))
+					if (thing.def.Equals(ThingDefOf.Silver) || thing.def.Equals(ThingDef.Named("Gold")))
 					{
 						// Each stack's value is rounded on its own, e.g. 7 units worth 1 each add
 						// 7.
